@@ -14,7 +14,7 @@ namespace CPUppm {
         public static ulong TmpScore = 0; //测试分数暂存
         public static ClsComputer MyCp = new ClsComputer(); //计算机类
         public static double Verizon = 2.4; //版本号 
-        private static bool StartRun = false; //开始测试标志
+        private static volatile bool StartRun = false; //开始测试标志
         private static System.Timers.Timer StopRun = new System.Timers.Timer { Interval = 20000, AutoReset = false }; //配置计时器（超时结束）
         private static int lineid; //线程序号
         static void Main(string[] args) {
@@ -443,7 +443,7 @@ namespace CPUppm {
 
             TmpScore = (ulong)Convert.ToInt32(0.008 * TmpScore * 0.67);//分数修正
             Console.ForegroundColor = ConsoleColor.Cyan;
-            Console.WriteLine("十六线程组合运算 总分数：" + (TmpScore * 3).ToString("f1"));
+            Console.WriteLine("十六线程组合运算 总分数：" + (TmpScore * 0.3).ToString("f1"));
             MyCp.Score[4] = (int)TmpScore;
 
             Console.ForegroundColor = ConsoleColor.Red;
