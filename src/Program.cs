@@ -70,12 +70,19 @@ namespace CPUppm {
                 if (MyCp.Score[0] == 0) {
                     Console.WriteLine("请先进行CPU测试,输入'test'进行测试");
                 } else {
+                string Reply;
                 if (!IsOkName(Convert.ToString(MyCp.UserName))) {
-                    Console.WriteLine(Modify(MyCp.UserName, MyCp.ToUpLoad()));
+                    Reply = Modify(MyCp.UserName, MyCp.ToUpLoad());
                 } else {
-                    Console.WriteLine(Upload(MyCp.UserName, MyCp.ToUpLoad()));
+                    Reply = Upload(MyCp.UserName, MyCp.ToUpLoad());
                 }
-                Console.WriteLine("存档上传成功!输入'list'查看我的排名\r\n");
+                Console.WriteLine(Reply);
+                if (Reply == "") {
+                    Console.ForegroundColor = ConsoleColor.Red;
+                    Console.WriteLine("存档上传失败，请检查网络连接");
+                } else {
+                    Console.WriteLine("存档上传成功!输入'list'查看我的排名\r\n");
+                }
             }
             }
         }
@@ -562,7 +569,7 @@ namespace CPUppm {
             bool id;
             for (int i = 0; i <= Alluser.Length - 2; i++) {
                 Data = Regex.Split(Alluser[i], ":\\|");
-                if (Data.Length > 2) {
+                if (Data.Length > 3) {
                     MyCp = new ClsComputer(Data[2].Split('#')[1], Data[3]);
                     id = false;
                     for (int j = 0; j <= Out.Count - 1; j++) {
@@ -682,6 +689,7 @@ namespace CPUppm {
             process.Start();
             string result = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
+            process.Dispose();
             return result.Trim();
         }
 

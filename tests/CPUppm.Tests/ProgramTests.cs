@@ -76,7 +76,9 @@ namespace CPUppm.Tests {
         [Fact]
         public void TestStopsOnAnyReplyThenRunsAndSavesTheScores() {
             ShortRuns();
-            string output = Run("test\nstop\ntest\n\nno\ntest\n\n\nscore\nexit\n");
+            var run = System.Threading.Tasks.Task.Run(() => Run("test\nstop\ntest\n\nno\ntest\n\n\nscore\nexit\n"));
+            Assert.True(run.Wait(TimeSpan.FromMinutes(1)), "the timed runs did not end");
+            string output = run.Result;
             Assert.Equal(2, output.Split("软件版本获取失败").Length - 1);
             Assert.Equal(1, output.Split("测试开始于").Length - 1);
             Assert.All(Program.MyCp.Score, s => Assert.True(s > 0));
