@@ -13,13 +13,13 @@ namespace CPUppm {
     class Program {
         public static ulong TmpScore = 0; //测试分数暂存
         public static ClsComputer MyCp = new ClsComputer(); //计算机类
-        public static double Verizon = 2.4; //版本号 
+        public static double Version = 2.4; //版本号 
         private static volatile bool StartRun = false; //开始测试标志
         private static System.Timers.Timer StopRun = new System.Timers.Timer { Interval = 20000, AutoReset = false }; //配置计时器（超时结束）
         private static int lineid; //线程序号
         static void Main(string[] args) {
 
-            Console.Title = "CPU++m " + Convert.ToString(Verizon); //将标题设为CPU++m
+            Console.Title = "CPU++m " + Convert.ToString(Version); //将标题设为CPU++m
             StopRun.Elapsed += new System.Timers.ElapsedEventHandler(StopRunT); //设置计时器规则（超时结束）
 
             //尝试加载配置文件
@@ -30,7 +30,7 @@ namespace CPUppm {
             GetInfo();
 
             Console.ForegroundColor = ConsoleColor.White;
-            Console.WriteLine("欢迎使用CPU++m\r\nVerizon:" + Convert.ToString(Verizon));
+            Console.WriteLine("欢迎使用CPU++m\r\nVerizon:" + Convert.ToString(Version));
             Console.ForegroundColor = ConsoleColor.Yellow;
             Console.WriteLine("登录名:" + MyCp.UserName + "\r\n");
             Info(MyCp);
@@ -62,7 +62,7 @@ namespace CPUppm {
             if (!double.TryParse(SoftWare, out NewSoftWare)) {
                 Console.ForegroundColor = ConsoleColor.Red;
                 Console.WriteLine("软件版本获取失败，请检查网络连接");
-            } else if (Verizon < NewSoftWare) {
+            } else if (Version < NewSoftWare) {
                 Console.ForegroundColor = ConsoleColor.Red;
                 Console.WriteLine("软件版本太低，请升级到" + NewSoftWare.ToString());
             } else {
@@ -304,7 +304,7 @@ namespace CPUppm {
             string SoftWare = Conn("Read", "Verizon", "CPUpp");
             double NewSoftWare;
             if (double.TryParse(SoftWare, out NewSoftWare)) {
-                if (Verizon < NewSoftWare) {
+                if (Version < NewSoftWare) {
                     Console.ForegroundColor = ConsoleColor.Red;
                     Console.WriteLine("软件版本太低，最新版本" + NewSoftWare.ToString() + " 跑分为失效跑分，确认继续？\r\n按回车键继续,输入stop停止测试。\r\n");
                     if (Console.ReadLine() != "") { return; }
