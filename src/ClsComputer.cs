@@ -66,15 +66,15 @@ namespace CPUppm
         public ClsComputer(string usrname, string DownLoad)
         {
 
-            var dd = DownLoad.Split('|');
+            var fields = DownLoad.Split('|');
 
 
-            SystemInfo = dd[5];
-            CpuName = dd[6];
-            CpuManufacturer = dd[7];
-            CpuMaxClockSpeed = Convert.ToInt32(dd[8]);
-            CpuNumberOfCores = Convert.ToInt32(dd[9]);
-            CpuNumberOfLogicalProcessors = Convert.ToInt32(dd[10]);
+            SystemInfo = fields[5];
+            CpuName = fields[6];
+            CpuManufacturer = fields[7];
+            CpuMaxClockSpeed = Convert.ToInt32(fields[8]);
+            CpuNumberOfCores = Convert.ToInt32(fields[9]);
+            CpuNumberOfLogicalProcessors = Convert.ToInt32(fields[10]);
 
 
             // Only the text before the first '_' is kept, then trimmed to its last 17 characters,
@@ -90,11 +90,11 @@ namespace CPUppm
 
 
 
-            this.Score[0] = Convert.ToInt32(dd[0]);
-            this.Score[1] = Convert.ToInt32(dd[1]);
-            this.Score[2] = Convert.ToInt32(dd[2]);
-            this.Score[3] = Convert.ToInt32(dd[3]);
-            this.Score[4] = Convert.ToInt32(dd[4]);
+            this.Score[0] = Convert.ToInt32(fields[0]);
+            this.Score[1] = Convert.ToInt32(fields[1]);
+            this.Score[2] = Convert.ToInt32(fields[2]);
+            this.Score[3] = Convert.ToInt32(fields[3]);
+            this.Score[4] = Convert.ToInt32(fields[4]);
         }
 
         public byte[] ToBytes()
@@ -118,11 +118,11 @@ namespace CPUppm
             Buffer.BlockCopy(BitConverter.GetBytes(this.CpuNumberOfLogicalProcessors), 0, tmp, index, 4); index += 4;
 
             // SystemInfo (string)
-            byte[] sysInfObytes = System.Text.Encoding.UTF8.GetBytes(this.SystemInfo);
-            Buffer.BlockCopy(BitConverter.GetBytes(sysInfObytes.Length), 0, tmp, index, 4);
+            byte[] sysInfoBytes = System.Text.Encoding.UTF8.GetBytes(this.SystemInfo);
+            Buffer.BlockCopy(BitConverter.GetBytes(sysInfoBytes.Length), 0, tmp, index, 4);
             index += 4;
-            Buffer.BlockCopy(sysInfObytes, 0, tmp, index, sysInfObytes.Length);
-            index += sysInfObytes.Length;
+            Buffer.BlockCopy(sysInfoBytes, 0, tmp, index, sysInfoBytes.Length);
+            index += sysInfoBytes.Length;
 
             // CpuName (string)
             byte[] cpuNameBytes = System.Text.Encoding.UTF8.GetBytes(this.CpuName);

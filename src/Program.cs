@@ -535,9 +535,9 @@ namespace CPUppm {
                 string Url = "http://data.score-server.example/?Key=" + Convert.ToString(xKey) + "&Action=" + Action + "&Block=" + Block + "&Nid=" + Nid + "&Info=" + Info;
                 var s = WebRequest.Create(Url).GetResponse().GetResponseStream();
                 StreamReader read = new StreamReader(s, System.Text.Encoding.UTF8);
-                string Resule = read.ReadToEnd();
+                string Result = read.ReadToEnd();
                 read.Dispose();
-                return Resule;
+                return Result;
             } catch {
                 return "";
             }
@@ -565,22 +565,22 @@ namespace CPUppm {
             string[] Alluser = Regex.Split(Alldata, "\r\n");
 
             string[] Data;
-            ClsComputer MyCp;
-            bool id;
+            ClsComputer Cp;
+            bool Inserted;
             for (int i = 0; i <= Alluser.Length - 2; i++) {
                 Data = Regex.Split(Alluser[i], ":\\|");
                 if (Data.Length > 3) {
-                    MyCp = new ClsComputer(Data[2].Split('#')[1], Data[3]);
-                    id = false;
+                    Cp = new ClsComputer(Data[2].Split('#')[1], Data[3]);
+                    Inserted = false;
                     for (int j = 0; j <= Out.Count - 1; j++) {
-                        if (Out[j].TotalScore() < MyCp.TotalScore()) {
-                            Out.Insert(j, MyCp);
-                            id = true;
+                        if (Out[j].TotalScore() < Cp.TotalScore()) {
+                            Out.Insert(j, Cp);
+                            Inserted = true;
                             break;
                         }
                     }
-                    if (!id) {
-                        Out.Add(MyCp);
+                    if (!Inserted) {
+                        Out.Add(Cp);
                     }
                 }
 
