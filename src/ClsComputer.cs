@@ -86,7 +86,7 @@ namespace CPUppm
             }
             // CpuName must be assigned before this line, because the model suffix is derived from
             // it.
-            this.UserName = (this.UserName) + "_" + ExtractCpuModel(this.CpuName);
+            this.UserName = this.UserName + "_" + ExtractCpuModel(this.CpuName);
 
 
 

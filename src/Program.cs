@@ -71,7 +71,7 @@ namespace CPUppm {
                     Console.WriteLine("请先进行CPU测试,输入'test'进行测试");
                 } else {
                 string Reply;
-                if (!IsOkName(Convert.ToString(MyCp.UserName))) {
+                if (!IsOkName(MyCp.UserName)) {
                     Reply = Modify(MyCp.UserName, MyCp.ToUpLoad());
                 } else {
                     Reply = Upload(MyCp.UserName, MyCp.ToUpLoad());
@@ -141,9 +141,7 @@ namespace CPUppm {
                             case "list":
                                 int StartId;
                                 if (int.TryParse(parts[1], out StartId)) {
-                                    ListUser(
-                                        StartId
-                                        );
+                                    ListUser(StartId);
                                 } else {
                                     Console.ForegroundColor = ConsoleColor.Red;
                                     Console.WriteLine("没有找到该指令,输入'help'查看帮助");
@@ -203,15 +201,15 @@ namespace CPUppm {
                     //输出前一个
                     if (Index != 0) {
                         Console.ForegroundColor = ConsoleColor.Gray;
-                        Console.WriteLine(CpList[(Index - 1)].ToShow(Index));
+                        Console.WriteLine(CpList[Index - 1].ToShow(Index));
                     }
                     //输出自己
                     Console.ForegroundColor = ConsoleColor.Cyan;
-                    Console.WriteLine(CpList[(Index)].ToShow(Index + 1));
+                    Console.WriteLine(CpList[Index].ToShow(Index + 1));
                     //输出后一个
                     if (Index != CpList.Count - 1) {
                         Console.ForegroundColor = ConsoleColor.Gray;
-                        Console.WriteLine(CpList[(Index + 1)].ToShow(Index + 2));
+                        Console.WriteLine(CpList[Index + 1].ToShow(Index + 2));
                     }
                     break;
                 }
@@ -333,13 +331,13 @@ namespace CPUppm {
             MyThread[0] = new Thread(new ThreadStart(Speedint64));
             MyThreadD[0] = new Thread(new ThreadStart(SpeedDouble));
 
-            MyThread[(0)].Start();//启动线程
+            MyThread[0].Start();//启动线程
             StartRunT(); //激活执行开始开关
-            MyThread[(0)].Join();
+            MyThread[0].Join();
 
-            MyThreadD[(0)].Start();//启动线程
+            MyThreadD[0].Start();//启动线程
             StartRunT(); //激活执行开始开关
-            MyThreadD[(0)].Join();
+            MyThreadD[0].Join();
 
             MyCp.Score[0] = Convert.ToInt32(TmpScore * 0.1 * 0.67); //分数修正
             Console.ForegroundColor = ConsoleColor.Cyan;
@@ -348,26 +346,26 @@ namespace CPUppm {
             //双线程
             TmpScore = 0;
             for (int i = 0; i <= 1; i++) {
-                MyThread[(i)] = new Thread(new ThreadStart(Speedint64));
-                MyThreadD[(i)] = new Thread(new ThreadStart(SpeedDouble));
+                MyThread[i] = new Thread(new ThreadStart(Speedint64));
+                MyThreadD[i] = new Thread(new ThreadStart(SpeedDouble));
             }
             Console.ForegroundColor = ConsoleColor.Cyan;
             Console.WriteLine("正在运行 双线程运算");
 
             for (int i = 0; i <= 1; i++) {
-                MyThread[(i)].Start();//启动线程
+                MyThread[i].Start();//启动线程
             }
             StartRunT(); //激活执行开始开关
             for (int i = 0; i <= 1; i++) {
-                MyThread[(i)].Join();
+                MyThread[i].Join();
             }
 
             for (int i = 0; i <= 1; i++) {
-                MyThreadD[(i)].Start();//启动线程
+                MyThreadD[i].Start();//启动线程
             }
             StartRunT(); //激活执行开始开关
             for (int i = 0; i <= 1; i++) {
-                MyThreadD[(i)].Join();
+                MyThreadD[i].Join();
             }
 
             TmpScore = (ulong)Convert.ToInt32(0.07 * TmpScore * 0.67);//分数修正
@@ -379,24 +377,24 @@ namespace CPUppm {
             //四线程
             TmpScore = 0;
             for (int i = 0; i <= 3; i++) {
-                MyThread[(i)] = new Thread(new ThreadStart(Speedint64));
-                MyThreadD[(i)] = new Thread(new ThreadStart(SpeedDouble));
+                MyThread[i] = new Thread(new ThreadStart(Speedint64));
+                MyThreadD[i] = new Thread(new ThreadStart(SpeedDouble));
             }
 
             for (int i = 0; i <= 3; i++) {
-                MyThread[(i)].Start();//启动线程
+                MyThread[i].Start();//启动线程
             }
             StartRunT(); //激活执行开始开关
             for (int i = 0; i <= 3; i++) {
-                MyThread[(i)].Join();
+                MyThread[i].Join();
             }
 
             for (int i = 0; i <= 3; i++) {
-                MyThreadD[(i)].Start();//启动线程
+                MyThreadD[i].Start();//启动线程
             }
             StartRunT(); //激活执行开始开关
             for (int i = 0; i <= 3; i++) {
-                MyThreadD[(i)].Join();
+                MyThreadD[i].Join();
             }
             TmpScore = (ulong)Convert.ToInt32(0.04 * TmpScore * 0.67);//分数修正
 
@@ -407,24 +405,24 @@ namespace CPUppm {
             //八线程
             TmpScore = 0;
             for (int i = 0; i <= 7; i++) {
-                MyThread[(i)] = new Thread(new ThreadStart(Speedint64));
-                MyThreadD[(i)] = new Thread(new ThreadStart(SpeedDouble));
+                MyThread[i] = new Thread(new ThreadStart(Speedint64));
+                MyThreadD[i] = new Thread(new ThreadStart(SpeedDouble));
             }
 
             for (int i = 0; i <= 7; i++) {
-                MyThread[(i)].Start();//启动线程
+                MyThread[i].Start();//启动线程
             }
             StartRunT(); //激活执行开始开关
             for (int i = 0; i <= 7; i++) {
-                MyThread[(i)].Join();
+                MyThread[i].Join();
             }
 
             for (int i = 0; i <= 7; i++) {
-                MyThreadD[(i)].Start();//启动线程
+                MyThreadD[i].Start();//启动线程
             }
             StartRunT(); //激活执行开始开关
             for (int i = 0; i <= 7; i++) {
-                MyThreadD[(i)].Join();
+                MyThreadD[i].Join();
             }
             TmpScore = Convert.ToUInt64(0.03 * TmpScore * 0.67);//分数修正
             Console.ForegroundColor = ConsoleColor.Cyan;
@@ -434,8 +432,8 @@ namespace CPUppm {
             //十六线程组合
             TmpScore = 0;
             for (int i = 0; i <= 7; i++) {
-                MyThread[(i)] = new Thread(new ThreadStart(Speedint64));
-                MyThreadD[(i)] = new Thread(new ThreadStart(SpeedDouble));
+                MyThread[i] = new Thread(new ThreadStart(Speedint64));
+                MyThreadD[i] = new Thread(new ThreadStart(SpeedDouble));
             }
 
             for (int i = 0; i <= 7; i++) {
@@ -545,19 +543,19 @@ namespace CPUppm {
 
         }
         public static string Upload(string Nid, string Info) {
-            return Convert.ToString(Conn("Input", "CPUpp", Nid, Info));
+            return Conn("Input", "CPUpp", Nid, Info);
         }
         public static string Modify(string Nid, string Info) {
-            return Convert.ToString(Conn("Modify", "CPUpp", Nid, Info));
+            return Conn("Modify", "CPUpp", Nid, Info);
         }
         public static string Delete(string Nid) {
-            return Convert.ToString(Conn("Delete", "CPUpp", Nid));
+            return Conn("Delete", "CPUpp", Nid);
         }
         public static string Read(string Nid) {
-            return Convert.ToString(Conn("Read", "CPUpp", Nid));
+            return Conn("Read", "CPUpp", Nid);
         }
         public static string ReadAllbyBlock() {
-            return Convert.ToString(Conn("ReadAllbyBlock", "CPUpp"));
+            return Conn("ReadAllbyBlock", "CPUpp");
         }
         private static List<ClsComputer> WebList() {
             List<ClsComputer> Out = new List<ClsComputer>();
